@@ -1,0 +1,15 @@
+using EnDecrypt.Core;
+
+const string key = "my-api-key";
+
+var cipher = Crypto.Encrypt("hello, world", key, Algorithm.CBC);
+Console.WriteLine($"Encrypted: {cipher}");
+Console.WriteLine($"Decrypted: {Crypto.Decrypt(cipher, key, Algorithm.CBC)}");
+
+var link = FaceBuilder.Generate("https://form.idcheck-forms.example/face-auth?pid=P1", "P1", "S-100", key, "en", new() { ["mainColor"] = "#1A2B3C" }, Algorithm.GCM);
+Console.WriteLine($"Face Auth link: {link.Url}");
+
+Console.WriteLine(JsonTools.Pretty(link.Json));
+
+var live = Distribution.Bases.First(b => b.Name == "Live").Url;
+Console.WriteLine(new ApiRequest("GET", live, key).Curl);

@@ -1,0 +1,3 @@
+namespace EnDecrypt.Core;
+
+public enum Algorithm { ECB, CBC, GCM }
