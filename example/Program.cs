@@ -12,8 +12,6 @@ Console.WriteLine($"Face Auth link: {link.Url}");
 Console.WriteLine(JsonTools.Pretty(link.Json));
 
 var live = Distribution.Bases.First(b => b.Name == "Live").Url;
-Console.WriteLine(new ApiRequest("GET", live, key).Curl);
-
 var endpoint = Catalogs.Endpoints[0];
 Console.WriteLine($"{endpoint.Name}: {new ApiRequest(endpoint.Method, live + endpoint.Path, key).Curl}");
 foreach (var country in Catalogs.Countries.Take(3)) Console.WriteLine(country);
