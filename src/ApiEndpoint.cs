@@ -1,60 +1,33 @@
-using System;
-
 namespace EnDecrypt.Core
 {
     /// <summary>
     /// Record equality compares the five backing fields and the runtime type; a derived record
     /// never equals a base one.
     /// </summary>
-    public record ApiEndpoint : IEquatable<ApiEndpoint>
+    public record ApiEndpoint
     {
-        private readonly         string          _name;
-        private readonly         string          _method;
-        private readonly         string          _path;
-        private readonly         string          _note;
+        public ApiEndpoint(string name, string method, string path, string note, ApiParameter[] parameters)
+        {
+            Name       = name;
+            Method     = method;
+            Path       = path;
+            Note       = note;
+            Parameters = parameters;
+        }
+
+        public string Name { get; init; }
+
+        public string Method { get; init; }
+
+        public string Path { get; init; }
+
+        public string Note { get; init; }
+
         /// <summary>
         /// Equality compares this array by reference, so two endpoints with equal but separate
         /// parameter arrays are not equal.
         /// </summary>
-        private readonly         ApiParameter[]  _parameters;
-        public ApiEndpoint(string name, string method, string path, string note, ApiParameter[] parameters)
-        {
-            _name       = name;
-            _method     = method;
-            _path       = path;
-            _note       = note;
-            _parameters = parameters;
-        }
-
-        public string Name
-        {
-            get => _name;
-            init => _name = value;
-        }
-
-        public string Method
-        {
-            get => _method;
-            init => _method = value;
-        }
-
-        public string Path
-        {
-            get => _path;
-            init => _path = value;
-        }
-
-        public string Note
-        {
-            get => _note;
-            init => _note = value;
-        }
-
-        public ApiParameter[] Parameters
-        {
-            get => _parameters;
-            init => _parameters = value;
-        }
+        public ApiParameter[] Parameters { get; init; }
 
         /// <summary>
         /// Replaces the record's generated member listing, so the text form is just the name, null
